@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine;
 
@@ -69,6 +70,13 @@ public sealed class GameObject : Object
         live.Add(c);
         return c;
     }
+
+    // As the engine does: calls the named method, public or not, on each component of this object that has one.
+    public void SendMessage(string methodName)
+    {
+        foreach (var c in live.Where(c => c.gameObject == this).ToList())
+            c.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(c, null);
+    }
 }
 
 public class Component : Object
@@ -76,6 +84,8 @@ public class Component : Object
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
 }
+
+public class MonoBehaviour : Component { }
 
 public class Transform
 {
@@ -110,10 +120,28 @@ public sealed class Canvas : Component
 
 public enum RenderTextureFormat { ARGB32 }
 
-public sealed class RenderTexture : Object
+public class Texture : Object
 {
-    public int width { get; }
-    public int height { get; }
+    public int width { get; protected set; }
+    public int height { get; protected set; }
+}
+
+public sealed class RenderTexture : Texture
+{
     public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
     public void Release() { }
+}
+
+public struct Rect
+{
+    public float x, y, width, height;
+    public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    public override string ToString() => $"({x}, {y}, {width}x{height})";
+}
+
+// IMGUI, as the renderer's plain stand-in: writes what it would draw, and where, to the console.
+public static class GUI
+{
+    public static void DrawTexture(Rect position, Texture image) => Console.WriteLine($"GUI.DrawTexture at {position}: {image.width}x{image.height} texture");
+    public static void Label(Rect position, string text) => Console.WriteLine($"GUI.Label at {position}: {text}");
 }

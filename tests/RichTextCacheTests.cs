@@ -117,4 +117,19 @@ public class RichTextCacheTests
         cache.Update();
         Assert.Equal(7, cache.Version);
     }
+
+    [Fact]
+    public void PluginDrawsItsNameAsALabelThenAsATexture()
+    {
+        AddGameText("Start");
+        var output = new System.IO.StringWriter();
+        System.Console.SetOut(output);
+        var manager = new GameObject("BepInEx_Manager");
+        manager.AddComponent<Plugin>();
+        manager.SendMessage("Awake");
+        for (int frame = 0; frame < 2; frame++) { manager.SendMessage("Update"); manager.SendMessage("OnGUI"); }
+        var drawn = output.ToString().Split('\n');
+        Assert.StartsWith("GUI.Label", drawn[0]);
+        Assert.StartsWith("GUI.DrawTexture", drawn[1]);
+    }
 }
