@@ -86,7 +86,7 @@ internal sealed class RichTextCache
         tmp.text = text;
         tmp.ForceMeshUpdate();
         // Two pixels of padding, with the height held between 4 and the canvas size.
-        float h = Mathf.Clamp(Mathf.Ceil(((TMP_Text)tmp).GetPreferredValues(text, w, 0f).y) + 2, 4, CanvasSize);
+        float h = Mathf.Clamp(Mathf.Ceil(tmp.GetPreferredValues(text, w, 0f).y) + 2, 4, CanvasSize);
         var rt = new RenderTexture((int)w, (int)h, 0, RenderTextureFormat.ARGB32) { hideFlags = HideFlags.HideAndDontSave };
         // Half the texture height, so one world unit maps to one texture pixel at canvas scale 1.
         cam.orthographicSize = h / 2;
