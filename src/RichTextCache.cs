@@ -128,9 +128,7 @@ internal sealed class RichTextCache
         camGo.transform.SetParent(root.transform, false);
         cam = camGo.AddComponent<Camera>();
         cam.enabled = false; cam.orthographic = true; cam.clearFlags = CameraClearFlags.SolidColor;
-        // int.MinValue sets only bit 31, so this mask matches Layer and the camera sees nothing
-        // else.
-        cam.backgroundColor = new Color(0, 0, 0, 0); cam.cullingMask = int.MinValue; cam.nearClipPlane = 1; cam.farClipPlane = 1000;
+        cam.backgroundColor = new Color(0, 0, 0, 0); cam.cullingMask = 1 << Layer; cam.nearClipPlane = 1; cam.farClipPlane = 1000;
         var canvasGo = new GameObject("Canvas", typeof(RectTransform)) { layer = Layer };
         canvasGo.transform.SetParent(root.transform, false);
         var canvas = canvasGo.AddComponent<Canvas>();
