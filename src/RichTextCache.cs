@@ -25,7 +25,7 @@ internal sealed class RichTextCache
 
     internal sealed class Item { public RenderTexture texture; public float width, height; public int lastUsed; }
     readonly System.Collections.Generic.Dictionary<string, Item> items = new();
-    readonly System.Collections.Generic.Dictionary<string, (string text, float w, float font, Color color)> pending = new();
+    readonly System.Collections.Generic.Dictionary<string, (string text, float w, float fontPx, Color color)> pending = new();
 
     public RichTextCache(ManualLogSource log) => this.log = log;
 
@@ -72,7 +72,7 @@ internal sealed class RichTextCache
             foreach (var kv in pending.Take(RendersPerFrame).ToList())
             {
                 pending.Remove(kv.Key);
-                Render(kv.Key, kv.Value.text, kv.Value.w, kv.Value.font, kv.Value.color);
+                Render(kv.Key, kv.Value.text, kv.Value.w, kv.Value.fontPx, kv.Value.color);
             }
             Evict();
         }
